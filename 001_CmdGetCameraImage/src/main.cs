@@ -17,7 +17,6 @@ using pclibCS.External;
 using pclibCS.Protocol;
 using pclibCS.Protocol.Transactions;
 using pclibCS.Generated.GeneratedTables;
-using PROFILE = pclibCS.Protocol.Transactions.ConfigPatterns.PROFILE;
 using pclibCS.DbModel;
 
 
