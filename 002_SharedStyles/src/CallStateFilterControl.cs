@@ -63,7 +63,7 @@ namespace SharedStyles
         /// event subscription are created only once per control, so repeated calls do not stack
         /// handlers.
         /// </summary>
-        public void Prepare(GridViewColumn column)
+        public void Prepare(Telerik.Windows.Controls.GridViewColumn column)
         {
             // Outgoing has no GenALARM_CALL_STATE counterpart, so its row is collapsed in that
             // mode.

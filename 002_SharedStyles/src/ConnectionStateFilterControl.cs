@@ -44,7 +44,7 @@ namespace SharedStyles
         /// Sets up once per control. The first column's member path and the event subscription are
         /// kept, and a later call only replaces the column reference.
         /// </summary>
-        public void Prepare(GridViewColumn column)
+        public void Prepare(Telerik.Windows.Controls.GridViewColumn column)
         {
             _column = column as GridViewBoundColumnBase;
 

@@ -92,7 +92,7 @@ namespace SharedStyles
         /// <summary>
         /// prepare filter
         /// </summary>
-        public void Prepare(GridViewColumn column)
+        public void Prepare(Telerik.Windows.Controls.GridViewColumn column)
         {
             this.column = column as GridViewBoundColumnBase;
             if (this.column == null)

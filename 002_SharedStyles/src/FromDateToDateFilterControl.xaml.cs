@@ -94,7 +94,7 @@ namespace SharedStyles
 
         #region IFilteringControl Members
 
-        public void Prepare(GridViewColumn column)
+        public void Prepare(Telerik.Windows.Controls.GridViewColumn column)
         {
             this.column = column as GridViewBoundColumnBase;
 

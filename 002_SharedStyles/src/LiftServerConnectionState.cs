@@ -14,7 +14,7 @@ namespace SharedStyles
             switch (state)
             {
                 // All colours are fully opaque (alpha 255).
-                case LiftConnectedState.NotConnected: return Color.FromArgb(255, 255, 19, 0);
+                case LiftConnectedState.NotConnectedToServer: return Color.FromArgb(255, 255, 19, 0);
                 case LiftConnectedState.ConnectedToServer: return Color.FromArgb(255, 0, 199, 255);
                 case LiftConnectedState.ConnectedToClient: return Color.FromArgb(255, 72, 221, 0);
                 default: return Color.FromArgb(255, 255, 19, 0);

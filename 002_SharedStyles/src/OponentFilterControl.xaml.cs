@@ -15,7 +15,7 @@ namespace SharedStyles
     public partial class OponentFilterControl : UserControl, IFilteringControl, IFilterValue
     {
         public static readonly DependencyProperty IsActiveProperty = DependencyProperty.Register("IsActive", typeof(bool), typeof(OponentFilterControl), new PropertyMetadata(false));
-        public static readonly DependencyProperty ShouldBeNullProperty = DependencyProperty.Register("ShouldBeNull", typeof(bool), typeof(CheckingCallStateFilterControl), new PropertyMetadata(false));
+        public static readonly DependencyProperty ShouldBeNullProperty = DependencyProperty.Register("ShouldBeNull", typeof(bool), typeof(OponentFilterControl), new PropertyMetadata(false));
 
         private GridViewBoundColumnBase column;
         private CompositeFilterDescriptor compositeFilter;
@@ -59,7 +59,7 @@ namespace SharedStyles
 
         #region IFilteringControl Members
 
-        public void Prepare(GridViewColumn column)
+        public void Prepare(Telerik.Windows.Controls.GridViewColumn column)
         {
             this.column = column as GridViewBoundColumnBase;
 

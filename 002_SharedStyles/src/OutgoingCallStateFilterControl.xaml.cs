@@ -60,7 +60,7 @@ namespace SharedStyles {
     /// The composite filter and the event subscription are created only on the first Prepare call.
     /// Later calls swap the column, but dataMember keeps the path captured the first time.
     /// </summary>
-    public void Prepare(GridViewColumn column) {
+    public void Prepare(Telerik.Windows.Controls.GridViewColumn column) {
       this.column = column as GridViewBoundColumnBase;
       // Don't attach to columns other than GridViewBoundColumnBase
       if (this.column == null) {

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.ComponentModel;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
-using Telerik.Windows.Controls.Input;
 using Telerik.Windows.Data;
 
 namespace SharedStyles
