@@ -78,25 +78,20 @@ namespace CmdGetCameraImage.Tests
             server.Module(2, 0);
             server.Module(3, 0);
 
-            var missing = server.Run("-o", server.Output, "-n", "4", "1001");
-            Assert.Equal((int)CMD_ERTM_RET.SHAFT_NUM_NOT_FOUND, missing.Code);
-            Assert.Contains("Camera module number '4' was not found.", missing.Text);
-
-            var noImage = server.Run("-o", server.Output, "-n", "2", "1001");
-            Assert.Equal((int)CMD_ERTM_RET.IMAGE_CANNOT_DOWNLOADED, noImage.Code);
-            Assert.Contains("Image cannot be downloaded from the camera.", noImage.Text);
-
-            var noRescue = server.Run("-o", server.Output, "1002");
-            Assert.Equal((int)CMD_ERTM_RET.IMAGE_CANNOT_DOWNLOADED_ONLY_EMERGENCY, noRescue.Code);
-            Assert.Contains("only during active rescue process", noRescue.Text);
-
-            var busy = server.Run("-o", server.Output, "-n", "1", "1003");
-            Assert.Equal((int)CMD_ERTM_RET.INTERCOM_BUSY, busy.Code);
-            Assert.Contains("Intercom is busy. Try later.", busy.Text);
-
-            var notFound = server.Run("-o", server.Output, "1004");
-            Assert.Equal((int)CMD_ERTM_RET.ERR_LAST_TRANSACTION, notFound.Code);
-            Assert.Contains("Image was not downloaded, error ( 2, 'Camera module 0 was not found.')", notFound.Text);
+            foreach (var (args, expected, message) in new (string[], CMD_ERTM_RET, string)[]
+            {
+                (new[] { "-n", "4", "1001" }, CMD_ERTM_RET.SHAFT_NUM_NOT_FOUND, "Camera module number '4' was not found."),
+                (new[] { "-n", "2", "1001" }, CMD_ERTM_RET.IMAGE_CANNOT_DOWNLOADED, "Image cannot be downloaded from the camera."),
+                (new[] { "1002" }, CMD_ERTM_RET.IMAGE_CANNOT_DOWNLOADED_ONLY_EMERGENCY, "only during active rescue process"),
+                (new[] { "1003" }, CMD_ERTM_RET.INTERCOM_BUSY, "Intercom is busy. Try later."),
+                (new[] { "-n", "1", "1003" }, CMD_ERTM_RET.INTERCOM_BUSY, "Intercom is busy. Try later."),
+                (new[] { "1004" }, CMD_ERTM_RET.ERR_LAST_TRANSACTION, "Image was not downloaded, error ( 2, 'Camera module 0 was not found.')"),
+            })
+            {
+                var (code, text) = server.Run(args);
+                Assert.Equal((int)expected, code);
+                Assert.Contains(message, text);
+            }
         }
     }
 }
