@@ -38,7 +38,7 @@ namespace Telerik.Windows.Controls
             DependencyProperty.Register(nameof(SelectedValue), typeof(DateTime?), typeof(RadDateTimePicker),
                 new PropertyMetadata(null, (d, e) => ((DatePicker)d).SelectedDate = ((DateTime?)e.NewValue)?.Date));
 
-        private CultureInfo culture = CultureInfo.CurrentCulture;
+        private CultureInfo culture = (CultureInfo)CultureInfo.CurrentCulture.Clone();
 
         public DateTime? SelectedValue
         {
