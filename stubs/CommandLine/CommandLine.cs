@@ -107,7 +107,8 @@ namespace CommandLine
             {
                 found.Add(e.Message);
             }
-            found.AddRange(values.Where(v => v.Length > 1 && v.StartsWith("-")).Select(v => "Unknown option '" + v + "'."));
+            List<string> unknown = values.Where(v => v.Length > 1 && v.StartsWith("-")).ToList();
+            found.AddRange(unknown.Select(v => "Unknown option '" + v + "'."));
             found.AddRange(OptionsOf(options).Where(o => o.Required && !given.Contains(o)).Select(o => "Option " + o.Names + " is required."));
 
             foreach (PropertyInfo property in options.GetType().GetProperties())
@@ -116,7 +117,7 @@ namespace CommandLine
                 if (valueList == null)
                     continue;
                 var list = (IList)Activator.CreateInstance(valueList.ListType);
-                foreach (string value in values.Where(v => !(v.Length > 1 && v.StartsWith("-"))))
+                foreach (string value in values.Where(v => !unknown.Contains(v)))
                     list.Add(value);
                 property.SetValue(options, list);
             }
