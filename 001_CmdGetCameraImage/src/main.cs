@@ -221,17 +221,19 @@ public class GetCameraImageCmd : ICommonCmd
 					Thread.Sleep(100);
 					tunnel.Close(null);
 					Thread.Sleep(1000);
-					// The temp file holding the module number is removed only on this path, after
-					// the tunnel is closed.
+					// The temp file holding the module number is removed after the tunnel is closed.
 					if(sml_fifo != null)
 						File.Delete(sml_fifo.FullName);
 					return ret;
 				}
 				else
 				{
-					// Timeout falls through to the shared failure message below with the tunnel
-					// left as is.
+					// Timeout closes the tunnel, removes the module-number file and falls through to
+					// the shared failure message below.
 					ret = (int)CMD_ERTM_RET.DOWNLOAD_TIMEOUT;
+					tunnel.Close(null);
+					if(sml_fifo != null)
+						File.Delete(sml_fifo.FullName);
 				}
 			}
 		}

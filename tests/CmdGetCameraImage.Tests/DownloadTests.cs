@@ -49,6 +49,19 @@ namespace CmdGetCameraImage.Tests
             Assert.Equal(image, File.ReadAllBytes(server.Output));
         }
 
+        [Fact]
+        public void TimeoutRemovesTheModuleNumberFile()
+        {
+            using var server = new ServerFolder();
+            server.Lift(1, "1001", "A");
+            server.Stall(1, 1);
+            var (code, text) = server.Run("-o", server.Output, "-n", "2", "1001");
+
+            Assert.Equal((int)CMD_ERTM_RET.DOWNLOAD_TIMEOUT, code);
+            Assert.Contains("Image cannot be downloaded.", text);
+            Assert.Empty(Directory.GetFiles(server.Temp));
+        }
+
         [Theory]
         [InlineData("9999", "LIFT_8", true, CMD_ERTM_RET.INTERCOM_NOT_FOUND, "Intercom '9999' was not found.")]
         [InlineData("1001", "UNKNOWN", true, CMD_ERTM_RET.NO_LIFT8, "type is not")]

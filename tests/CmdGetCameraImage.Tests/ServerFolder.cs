@@ -19,6 +19,11 @@ namespace CmdGetCameraImage.Tests
 
         public string Output => System.IO.Path.Combine(Path, "out.jpg");
 
+        /// <summary>
+        /// The command's folder for temporary files (TMPDIR).
+        /// </summary>
+        public string Temp => Directory.CreateDirectory(System.IO.Path.Combine(Path, "tmp")).FullName;
+
         public void Lift(int id, string number, string liftId, string type = "LIFT_8",
             bool connected = true, bool busy = false, bool rescue = true)
         {
@@ -40,6 +45,15 @@ namespace CmdGetCameraImage.Tests
         }
 
         /// <summary>
+        /// Makes module k of the intercom with an image that never arrives: a named pipe that nothing writes.
+        /// </summary>
+        public void Stall(int id, int k)
+        {
+            string module = Directory.CreateDirectory(System.IO.Path.Combine(Path, id.ToString(), "module" + k)).FullName;
+            Process.Start("mkfifo", System.IO.Path.Combine(module, "image.jpg")).WaitForExit();
+        }
+
+        /// <summary>
         /// Runs the command with the server option first; its exit code, and standard output and error together.
         /// </summary>
         public (int Code, string Text) Run(params string[] args)
@@ -50,6 +64,7 @@ namespace CmdGetCameraImage.Tests
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,
                 WorkingDirectory = Path,
+                Environment = { ["TMPDIR"] = Temp },
             };
             start.ArgumentList.Add(typeof(GetCameraImageCmd).Assembly.Location);
             start.ArgumentList.Add("-s");
