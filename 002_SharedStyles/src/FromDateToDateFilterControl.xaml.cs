@@ -8,6 +8,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Shapes;
 using System.Threading;
+using System.Globalization;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Controls;
 using pb = pclibCS;
@@ -36,9 +37,10 @@ namespace SharedStyles
         {
             InitializeComponent();
 
-            // Both pickers follow the UI culture of the thread that creates the control.
-            this.fromDatePicker.Culture = Thread.CurrentThread.CurrentUICulture;
-            this.toDatePicker.Culture = Thread.CurrentThread.CurrentUICulture;
+            // Both pickers take a copy of the UI culture of the thread that creates the control, so
+            // DateFormat changes their patterns and not the thread's.
+            this.fromDatePicker.Culture = (CultureInfo)Thread.CurrentThread.CurrentUICulture.Clone();
+            this.toDatePicker.Culture = (CultureInfo)Thread.CurrentThread.CurrentUICulture.Clone();
         }
 
         /// <summary>
@@ -136,10 +138,11 @@ namespace SharedStyles
         {
             var success = true;
             // An empty picker widens its bound to the extreme of DateTime, so picking only a start
-            // date filters from that date onward with no upper limit.
+            // date filters from that date onward with no upper limit. In the Short (date-only)
+            // format the end date includes its whole day.
             this.fromFilter.Value = fromDatePicker.SelectedValue ?? DateTime.MinValue;
 
-            this.toFilter.Value = toDatePicker.SelectedValue ?? DateTime.MaxValue;
+            this.toFilter.Value = (DateFormat == DateTimePickerFormat.Short ? toDatePicker.SelectedValue?.Date.AddDays(1).AddTicks(-1) : toDatePicker.SelectedValue) ?? DateTime.MaxValue;
 
             // The same composite instance is reused, so after the first apply only its values
             // change and the grid re-filters without a second copy being added.
@@ -183,9 +186,9 @@ namespace SharedStyles
         #region IFilterValue Members
 
         /// <summary>
-        /// A value that is not a DateTime is parsed from its text. If parsing fails, the start
-        /// becomes DateTime.MinValue, so the range has no lower limit. The end is always set to the
-        /// current time.
+        /// A value that is not a DateTime is parsed from its text. If parsing fails or the value is
+        /// null, the start becomes DateTime.MinValue, so the range has no lower limit. The end is
+        /// always set to the current time.
         /// </summary>
         public void SetFilter(object value)
         {
@@ -194,7 +197,7 @@ namespace SharedStyles
             else
             {
                 DateTime valD;
-                var res = DateTime.TryParse(value.ToString(), out valD);
+                var res = DateTime.TryParse(value?.ToString(), out valD);
                 fromDatePicker.SelectedValue = valD;
             }
             toDatePicker.SelectedValue = DateTime.Now;
