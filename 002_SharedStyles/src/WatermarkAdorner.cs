@@ -13,6 +13,7 @@ namespace SharedStyles
             : base (adornedElement)
         {
             textBlock = new TextBlock { Text = watermarkString, Style = watermarkStyle };
+            AddVisualChild(textBlock);
         }
 
         public string WatermarkString

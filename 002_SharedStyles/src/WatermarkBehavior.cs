@@ -19,6 +19,8 @@ namespace SharedStyles
         WatermarkAdorner adorner;
         WatermarkAdorner emptyAdorner;
         PropertyChangedEventHandler filterHandler;
+        EventHandler valueChangedHandler;
+        DependencyPropertyDescriptor[] watchedProperties;
 
         public static readonly DependencyProperty EmptyGridWatermarkStringProperty =
        DependencyProperty.RegisterAttached("EmptyGridWatermarkString", typeof(string), typeof(WatermarkBehavior),
@@ -123,6 +125,13 @@ namespace SharedStyles
                 (element as RadGridView).FilterDescriptors.PropertyChanged -= filterHandler;
                 filterHandler = null;
             }
+            if (valueChangedHandler != null)
+            {
+                foreach (DependencyPropertyDescriptor watched in watchedProperties)
+                    watched?.RemoveValueChanged(element, valueChangedHandler);
+                valueChangedHandler = null;
+            }
+            this.TryRemoveAdorner(element);
         }
 
         private void Attach(FrameworkElement element)
@@ -136,6 +145,9 @@ namespace SharedStyles
                 filterHandler = (s, e) => FilterDescriptors_PropertyChanged(element, e);
                 (element as RadGridView).FilterDescriptors.PropertyChanged += filterHandler;
             }
+            // Enabled after the element has loaded: its Loaded has passed, so Init runs now.
+            if (element.IsLoaded)
+                this.Init(element);
         }
 
         private void FilterDescriptors_PropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -151,7 +163,8 @@ namespace SharedStyles
         }
 
         /// <summary>
-        /// Runs on every Loaded. The watermark text and style are read here, at load time.
+        /// Runs on every Loaded. The watermark text and style are read here, at load time. The
+        /// watched properties are subscribed on the first run only, and Detach removes them.
         /// </summary>
         private void Init(FrameworkElement element)
         {
@@ -163,6 +176,9 @@ namespace SharedStyles
                                                      GetWatermarkStyle(element));
 
             this.UpdateAdorner(element);
+            if (this.valueChangedHandler != null)
+                return;
+            this.valueChangedHandler = (s, e) => this.UpdateAdorner(element);
 
             // Each watched property re-evaluates the hint: focus, text, combo keyboard focus and
             // selection, visibility, and grid items.
@@ -170,38 +186,40 @@ namespace SharedStyles
                 UIElement.IsFocusedProperty, typeof(UIElement));
             if (dpdFocus != null)
             {
-                dpdFocus.AddValueChanged(element, (s, e) => this.UpdateAdorner(element));
+                dpdFocus.AddValueChanged(element, this.valueChangedHandler);
             }
 
             DependencyPropertyDescriptor dpdText = DependencyPropertyDescriptor.FromProperty(TextBox.TextProperty,
                                                                                              typeof(TextBox));
             if (dpdText != null)
             {
-                dpdText.AddValueChanged(element, (s, e) => this.UpdateAdorner(element));
+                dpdText.AddValueChanged(element, this.valueChangedHandler);
             }
 
             DependencyPropertyDescriptor dpdTextComboBox = DependencyPropertyDescriptor.FromProperty(RadComboBox.TextProperty, typeof(RadComboBox));
             if (dpdTextComboBox != null)
-                dpdTextComboBox.AddValueChanged(element, (s, e) => this.UpdateAdorner(element));
+                dpdTextComboBox.AddValueChanged(element, this.valueChangedHandler);
 
             DependencyPropertyDescriptor dpdKeyBoardFocusCombo = DependencyPropertyDescriptor.FromProperty(RadComboBox.IsKeyboardFocusWithinProperty, typeof(RadComboBox));
             if (dpdKeyBoardFocusCombo != null)
-                dpdKeyBoardFocusCombo.AddValueChanged(element, (sender, args) => UpdateAdorner(element));
+                dpdKeyBoardFocusCombo.AddValueChanged(element, this.valueChangedHandler);
 
             DependencyPropertyDescriptor dpdSelected = DependencyPropertyDescriptor.FromProperty(RadComboBox.SelectedIndexProperty, typeof(RadComboBox));
             if (dpdSelected != null)
-                dpdSelected.AddValueChanged(element, (s, e) => this.UpdateAdorner(element));
+                dpdSelected.AddValueChanged(element, this.valueChangedHandler);
 
             DependencyPropertyDescriptor dpd =
                             DependencyPropertyDescriptor.FromProperty(UIElement.IsVisibleProperty, typeof(UIElement));
             if (dpd != null)
             {
-                dpd.AddValueChanged(element, (s, e) => this.UpdateAdorner(element));
+                dpd.AddValueChanged(element, this.valueChangedHandler);
             }
 
             DependencyPropertyDescriptor dpdHasItems = DependencyPropertyDescriptor.FromProperty(RadGridView.HasItemsProperty, typeof(RadGridView));
             if (dpdHasItems != null)
-                dpdHasItems.AddValueChanged(element, (s, e) => this.UpdateAdorner(element));
+                dpdHasItems.AddValueChanged(element, this.valueChangedHandler);
+
+            this.watchedProperties = new[] { dpdFocus, dpdText, dpdTextComboBox, dpdKeyBoardFocusCombo, dpdSelected, dpd, dpdHasItems };
         }
 
         private void UpdateAdorner(FrameworkElement element)
