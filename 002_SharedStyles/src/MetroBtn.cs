@@ -12,9 +12,9 @@ namespace SharedStyles {
         }
 
         private void MetroBtn_IsVisibleChanged(object sender, System.Windows.DependencyPropertyChangedEventArgs e) {
-            // Only this button's own Visibility is checked. Hiding a parent changes IsVisible but
-            // not Visibility, so the popup is not closed here.
-            if (Visibility == System.Windows.Visibility.Hidden || Visibility == System.Windows.Visibility.Collapsed) {
+            // IsVisible also turns false when a parent panel or tab is hidden, so the popup closes
+            // then too.
+            if (!IsVisible) {
                 if (popup != null && popup.IsOpen) {
                     popup.IsOpen = false;
                 }
