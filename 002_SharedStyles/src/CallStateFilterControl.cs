@@ -38,8 +38,8 @@ namespace SharedStyles
         }
 
         /// <summary>
-        /// Set to true by every Filter press, even when no box is ticked, and set to false by Clear
-        /// or when the grid drops all its filters.
+        /// Set to true by a Filter press with a box ticked, and set to false by Clear, by a Filter
+        /// press with no box ticked, or when the grid drops all its filters.
         /// </summary>
         public static readonly DependencyProperty IsActiveProperty =
             DependencyProperty.Register("IsActive", typeof(bool), typeof(CallStateFilterControl), new PropertyMetadata(false));
@@ -139,6 +139,12 @@ namespace SharedStyles
             else
             {
                 Default();
+            }
+            // With no box ticked nothing is filtered, so the composite is removed as Clear does
+            if (compositeFilter.FilterDescriptors.Count == 0)
+            {
+                OnClear(null, null);
+                return;
             }
             // Add the composite filter to the filters only if not already added
             if (!column.DataControl.FilterDescriptors.Contains(compositeFilter))
@@ -275,11 +281,20 @@ namespace SharedStyles
         #endregion IFilteredControl
 
         /// <summary>
-        /// Ticks boxes additively, so earlier ticks remain and several calls build an Or set.
-        /// Values of any other type tick nothing, but OnFilter still runs.
+        /// Ticks only the box of the value, so earlier ticks are cleared. Values of any other type
+        /// tick nothing, but OnFilter still runs.
         /// </summary>
         public void SetFilter(object value)
         {
+            if (value is CallItemViewStateEnum || value is GenALARM_CALL_STATE)
+            {
+                dispatched.IsChecked = false;
+                missed.IsChecked = false;
+                outgoing.IsChecked = false;
+                answered.IsChecked = false;
+                transfered.IsChecked = false;
+                unknown.IsChecked = false;
+            }
             // Set cb checked
             if (value is CallItemViewStateEnum)
             {

@@ -86,7 +86,7 @@ namespace SharedStyles
 
         /// <summary>
         /// Runs on every checkbox click, so the grid refilters immediately without a Filter button.
-        /// Unticking the last box leaves an empty Or composite in place while IsActive stays true.
+        /// Unticking the last box removes the composite and clears IsActive.
         /// </summary>
         private void OnFilter(object sender, RoutedEventArgs e)
         {
@@ -112,6 +112,13 @@ namespace SharedStyles
             {
                 _compositeFilter.FilterDescriptors.Add(new Telerik.Windows.Data.FilterDescriptor(_dataMember,
                     Telerik.Windows.Data.FilterOperator.IsEqualTo, LiftConnectedState.ConnectedToClient));
+            }
+
+            // With no box ticked nothing is filtered, so the composite is removed as Clear does
+            if (_compositeFilter.FilterDescriptors.Count == 0)
+            {
+                OnClear(null, null);
+                return;
             }
 
             // Add the composite filter to the filters only if not already added
@@ -152,14 +159,17 @@ namespace SharedStyles
         #endregion IFilteredControl
 
         /// <summary>
-        /// Ticks the matching box without unticking the others, then reapplies. A value that is not
-        /// LiftConnectedState still applies the current selection.
+        /// Ticks only the matching box, then reapplies. A value that is not LiftConnectedState
+        /// still applies the current selection.
         /// </summary>
         public void SetFilter(object value)
         {
             // Set cb checked
             if (value is LiftConnectedState)
             {
+                notConnected.IsChecked = false;
+                connectedServer.IsChecked = false;
+                connectedClient.IsChecked = false;
                 switch ((LiftConnectedState)value)
                 {
                     case LiftConnectedState.NotConnectedToServer:

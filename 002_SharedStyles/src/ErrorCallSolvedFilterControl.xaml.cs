@@ -39,12 +39,12 @@ namespace SharedStyles
         /// </summary>
         void FilterDescriptors_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            // Resets the boxes when every grid filter is removed elsewhere; unlike the other
-            // controls this does not change IsActive.
+            // Resets the boxes and the active flag when every grid filter is removed elsewhere.
             if ((sender as CompositeFilterDescriptorCollection).Count == 0)
             {
                 solved.IsChecked = false;
                 notSolved.IsChecked = false;
+                IsActive = false;
             }
         }
 
@@ -53,10 +53,12 @@ namespace SharedStyles
         /// </summary>
         public void SetFilter(object value)
         {
-            // Only ticks a box and does not apply the filter; values that are not DateTime are
-            // ignored.
+            // Only ticks the value's box, unticking the other, and does not apply the filter;
+            // values that are not DateTime are ignored.
             if (value is DateTime)
             {
+                solved.IsChecked = false;
+                notSolved.IsChecked = false;
                 if (((DateTime)value).Equals(errorDefaultTime))
                 {
                     notSolved.IsChecked = true;
@@ -128,8 +130,12 @@ namespace SharedStyles
             {
                 compositeFilter.FilterDescriptors.Add(new FilterDescriptor(dataMember, FilterOperator.IsEqualTo, errorDefaultTime));
             }
-            // With no box ticked the composite is empty but is still added, and IsActive is still
-            // set true.
+            // With no box ticked nothing is filtered, so the composite is removed as Clear does.
+            if (compositeFilter.FilterDescriptors.Count == 0)
+            {
+                OnClear(null, null);
+                return;
+            }
             if (!column.DataControl.FilterDescriptors.Contains(compositeFilter))
             {
                 column.DataControl.FilterDescriptors.Add(compositeFilter);

@@ -116,6 +116,13 @@ namespace SharedStyles
                 compositeFilter.FilterDescriptors.Add(new FilterDescriptor(dataMember, FilterOperator.IsEqualTo, ErrorCallViewStateEnum.RescueEnd));
             }
 
+            // With no box ticked nothing is filtered, so the composite is removed as Clear does.
+            if (compositeFilter.FilterDescriptors.Count == 0)
+            {
+                OnClear(null, null);
+                return;
+            }
+
             // The same composite instance is reused, so it is added only once and later edits
             // change the active filter in place.
             if (!column.DataControl.FilterDescriptors.Contains(compositeFilter))
@@ -148,10 +155,14 @@ namespace SharedStyles
         /// </summary>
         public void SetFilter(object value)
         {
-            // Ticks the box for the value's kind and then applies the filter. Boxes ticked earlier
-            // stay ticked, and a value of another type still runs OnFilter with the current boxes.
+            // Ticks only the box for the value's kind and then applies the filter; a value of
+            // another type still runs OnFilter with the current boxes.
             if (value is ErrorCallViewStateEnum)
             {
+                batteryFailure.IsChecked = false;
+                stuckedButton.IsChecked = false;
+                audioError.IsChecked = false;
+                rescueEnd.IsChecked = false;
                 switch ((ErrorCallViewStateEnum)value)
                 {
                     case ErrorCallViewStateEnum.BatteryFailure:
@@ -172,8 +183,7 @@ namespace SharedStyles
                     case ErrorCallViewStateEnum.RescueEnd:
                         rescueEnd.IsChecked = true;
                         break;
-                    // An unlisted state ticks nothing; the filter is then applied with whatever
-                    // boxes are already ticked.
+                    // An unlisted state ticks nothing, so nothing is filtered.
                     default:
                         break;
                 }

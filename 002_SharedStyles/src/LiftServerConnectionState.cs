@@ -6,7 +6,7 @@ namespace SharedStyles
     public class LiftServerConnectionState
     {
         /// <summary>
-        /// Unknown states fall back to the same colour as NotConnected, so any new enum value shows
+        /// Unknown states fall back to the same colour as NotConnectedToServer, so any new enum value shows
         /// as disconnected until it is mapped.
         /// </summary>
         public static Color GetStateColor(LiftConnectedState state)

@@ -96,14 +96,18 @@ namespace SharedStyles {
       }
       
 
+      // With no box ticked nothing is filtered, so the composite is removed as Clear does.
+      if ( compositeFilter.FilterDescriptors.Count == 0 ) {
+        OnClear( null, null );
+        return;
+      }
+
       // The descriptor is added only once. Adding it a second time would register the same
       // instance twice in the grid.
       if ( !this.column.DataControl.FilterDescriptors.Contains( compositeFilter ) ) {
         this.column.DataControl.FilterDescriptors.Add( compositeFilter );
       }
 
-      // IsActive becomes true even when no box is ticked. In that case the composite holds no
-      // child descriptors.
       IsActive = true;
 
     }
@@ -157,10 +161,14 @@ namespace SharedStyles {
 
 
     /// <summary>
-    /// Values that are neither enum type, or are states with no checkbox, tick nothing but still
-    /// apply the filter. Earlier ticks are not cleared, so each call adds to the current selection.
+    /// Values that are neither enum type tick nothing but still apply the filter. Either enum type
+    /// clears earlier ticks first, so only the requested state is filtered.
     /// </summary>
     public void SetFilter( object value ) {
+      if ( value is CallItemViewStateEnum || value is pclibCS.Generated.GeneratedTables.GenALARM_CALL_STATE ) {
+        this.missed.IsChecked = false;
+        this.outgoing.IsChecked = false;
+      }
 
       if ( value is CallItemViewStateEnum ) {
         switch ( (CallItemViewStateEnum)value ) {
