@@ -28,7 +28,7 @@ public class GetCameraImageCmd : ICommonCmd
 	public int Run(CommonCmd cmd, CommonOptions options)
 	{
 		int ret = (int)CMD_ERTM_RET.NO_ERROR;
-		FileInfo sml_fifo = null;
+		FileInfo module_number_file = null;
 		System.Nullable<bool> tunnel_opened;
 		bool downloading;
 		bool success;
@@ -47,7 +47,7 @@ public class GetCameraImageCmd : ICommonCmd
 			return (int)CMD_ERTM_RET.OUTPUT_FILE_CANNOT_CREATED;
 		}
 
-		if (((Options)options).Itercoms.Count == 0)
+		if (((Options)options).Intercoms.Count == 0)
 		{
 			cmd.SetConsoleColor(ConsoleColor.Red);
 			cmd.WriteLine("No intercom was specified.");
@@ -56,7 +56,7 @@ public class GetCameraImageCmd : ICommonCmd
 		}
 
 		IList<string> intercoms;
-		intercoms = ((Options)options).Itercoms;
+		intercoms = ((Options)options).Intercoms;
 
 		cmd.Debug("Downloading process starts.");
 
@@ -90,7 +90,7 @@ public class GetCameraImageCmd : ICommonCmd
 			success = false;
 			// The completion callback records the sequence result and clears downloading, which is
 			// what ends the wait loop below.
-			Sequence sew = new Sequence(persistent: true, a =>
+			Sequence sequence = new Sequence(persistent: true, a =>
 			{
 				if (a.Success) success = true;
 				downloading = false;
@@ -116,20 +116,20 @@ public class GetCameraImageCmd : ICommonCmd
 				if (((Options)options).ShaftNumber > 0)
 				{
 					cmd.WriteLine("Shaft number set to {0}", ((Options)options).ShaftNumber);
-					sml_fifo = new FileInfo(Path.GetTempFileName()) {Attributes = FileAttributes.Temporary};
-					using (StreamWriter sw = sml_fifo.CreateText())
+					module_number_file = new FileInfo(Path.GetTempFileName()) {Attributes = FileAttributes.Temporary};
+					using (StreamWriter sw = module_number_file.CreateText())
 					{
 						// The module number is written zero-based: option value 1 is sent as "0",
 						// value 8 as "7".
 						sw.Write(String.Format("{0}", ((Options)options).ShaftNumber-1));
 						sw.Close();
 					}
-					sew.Add(new SendFile("/proc/camera", sml_fifo.FullName));
+					sequence.Add(new SendFile("/proc/camera", module_number_file.FullName));
 				}
 
-				sew.Tunnel = tunnel;
-				sew.Add(new RecvFile("/proc/camera", ((Options)options).OutputPath));
-				sew.Start();
+				sequence.Tunnel = tunnel;
+				sequence.Add(new RecvFile("/proc/camera", ((Options)options).OutputPath));
+				sequence.Start();
 
 				Console.Error.Write("Downloading image.");
 				cmd.StartProgress();
@@ -141,7 +141,7 @@ public class GetCameraImageCmd : ICommonCmd
 				// The receive step sits at index 1 when a module-selection SendFile was queued
 				// first, otherwise at index 0; the wait ends when the sequence callback clears
 				// downloading or after about 100 x 60 polling units.
-				if (cmd.WaitForTransaction(sew.Transactions[recv_tran_id], true, 100, 60, a => downloading) && ret != -1)
+				if (cmd.WaitForTransaction(sequence.Transactions[recv_tran_id], true, 100, 60, a => downloading) && ret != -1)
 				{
 					cmd.ResetProgress();
 
@@ -154,20 +154,20 @@ public class GetCameraImageCmd : ICommonCmd
 						// When the module-selection send itself failed, its error is reported
 						// instead of the receive error, since the receive never ran against the
 						// chosen module.
-						if (recv_tran_id > 0 && sew.Transactions[0].Error)
+						if (recv_tran_id > 0 && sequence.Transactions[0].Error)
 						{
-							if (sew.Transactions[0].ErrorCode == (int)ELnDpErrorCodes.Busy)
+							if (sequence.Transactions[0].ErrorCode == (int)ELnDpErrorCodes.Busy)
 							{
 								cmd.WriteLine("Image was not downloaded. Intercom is busy. Try later.");
 								ret = (int)CMD_ERTM_RET.INTERCOM_BUSY;
 							} else
 							{
-								PrintErr(cmd, sew, 0);
+								PrintErr(cmd, sequence, 0);
 								ret = (int)CMD_ERTM_RET.ERR_LAST_TRANSACTION;
 							}
 						} else
 						{
-							switch ((ELnDpErrorCodes) sew.Transactions[recv_tran_id].ErrorCode)
+							switch ((ELnDpErrorCodes) sequence.Transactions[recv_tran_id].ErrorCode)
 							{
 								// FileNotFound and IoError get module-specific messages only when
 								// a module was selected; otherwise the raw transaction error is
@@ -182,7 +182,7 @@ public class GetCameraImageCmd : ICommonCmd
 									}
 									else
 									{
-										PrintErr(cmd, sew, recv_tran_id);
+										PrintErr(cmd, sequence, recv_tran_id);
 										ret = (int)CMD_ERTM_RET.ERR_LAST_TRANSACTION;
 									}
 									break;
@@ -195,7 +195,7 @@ public class GetCameraImageCmd : ICommonCmd
 									}
 									else
 									{
-										PrintErr(cmd, sew, recv_tran_id);
+										PrintErr(cmd, sequence, recv_tran_id);
 										ret = (int)CMD_ERTM_RET.ERR_LAST_TRANSACTION;
 									}
 									break;
@@ -208,7 +208,7 @@ public class GetCameraImageCmd : ICommonCmd
 									cmd.WriteLine("Image was not downloaded. Intercom is busy. Try later.");
 									break;
 								default:
-									PrintErr(cmd, sew, recv_tran_id);
+									PrintErr(cmd, sequence, recv_tran_id);
 									ret = (int)CMD_ERTM_RET.ERR_LAST_TRANSACTION;
 									break;
 							}
@@ -222,8 +222,8 @@ public class GetCameraImageCmd : ICommonCmd
 					tunnel.Close(null);
 					Thread.Sleep(1000);
 					// The temp file holding the module number is removed after the tunnel is closed.
-					if(sml_fifo != null)
-						File.Delete(sml_fifo.FullName);
+					if(module_number_file != null)
+						File.Delete(module_number_file.FullName);
 					return ret;
 				}
 				else
@@ -232,8 +232,8 @@ public class GetCameraImageCmd : ICommonCmd
 					// the shared failure message below.
 					ret = (int)CMD_ERTM_RET.DOWNLOAD_TIMEOUT;
 					tunnel.Close(null);
-					if(sml_fifo != null)
-						File.Delete(sml_fifo.FullName);
+					if(module_number_file != null)
+						File.Delete(module_number_file.FullName);
 				}
 			}
 		}
@@ -247,18 +247,18 @@ public class GetCameraImageCmd : ICommonCmd
 	/// <summary>
 	/// Prints the error code and text of the given transaction index in the sequence.
 	/// </summary>
-	private static void PrintErr(CommonCmd cmd, Sequence sew, int recv_tran_id)
+	private static void PrintErr(CommonCmd cmd, Sequence sequence, int tran_id)
 	{
 		cmd.WriteLine("Image was not downloaded, error ( {1}, '{0}')",
-			sew.Transactions[recv_tran_id].ErrorString,
-			sew.Transactions[recv_tran_id].ErrorCode);
+			sequence.Transactions[tran_id].ErrorString,
+			sequence.Transactions[tran_id].ErrorCode);
 	}
 }
 
 public class Options : CmdBase.CommonOptions
 {
 	[ValueList(typeof (List<string>))]
-	public IList<string> Itercoms { get; set; }
+	public IList<string> Intercoms { get; set; }
 
 	[Option('o', "Output-file", Required = false, HelpText = "File name of the output file.")]
 	public String OutputPath { get; set; }
