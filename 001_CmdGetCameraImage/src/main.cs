@@ -29,7 +29,7 @@ public class GetCameraImageCmd : ICommonCmd
 	{
 		int ret = (int)CMD_ERTM_RET.NO_ERROR;
 		FileInfo module_number_file = null;
-		System.Nullable<bool> tunnel_opened;
+		bool? tunnel_opened;
 		bool downloading;
 		bool success;
 
@@ -55,8 +55,7 @@ public class GetCameraImageCmd : ICommonCmd
 			return (int)CMD_ERTM_RET.NO_INTERCOM_WAS_SPECIFIED;
 		}
 
-		IList<string> intercoms;
-		intercoms = ((Options)options).Intercoms;
+		IList<string> intercoms = ((Options)options).Intercoms;
 
 		cmd.Debug("Downloading process starts.");
 
@@ -105,7 +104,7 @@ public class GetCameraImageCmd : ICommonCmd
 			cmd.WaitForTransactions(100, 100, a => tunnel_opened == null);
 			if (!tunnel_opened.HasValue || !tunnel_opened.Value)
 			{
-				cmd.OutLine("Tunnel was not opened. Intercom is busy or not connected to the server.", tunnel);
+				cmd.OutLine("Tunnel was not opened. Intercom is busy or not connected to the server.");
 				ret = (int)CMD_ERTM_RET.TUNNEL_NOT_OPENED;
 			}
 			else
@@ -121,8 +120,7 @@ public class GetCameraImageCmd : ICommonCmd
 					{
 						// The module number is written zero-based: option value 1 is sent as "0",
 						// value 8 as "7".
-						sw.Write(String.Format("{0}", ((Options)options).ShaftNumber-1));
-						sw.Close();
+						sw.Write(((Options)options).ShaftNumber - 1);
 					}
 					sequence.Add(new SendFile("/proc/camera", module_number_file.FullName));
 				}
@@ -141,7 +139,7 @@ public class GetCameraImageCmd : ICommonCmd
 				// The receive step sits at index 1 when a module-selection SendFile was queued
 				// first, otherwise at index 0; the wait ends when the sequence callback clears
 				// downloading or after about 100 x 60 polling units.
-				if (cmd.WaitForTransaction(sequence.Transactions[recv_tran_id], true, 100, 60, a => downloading) && ret != -1)
+				if (cmd.WaitForTransaction(sequence.Transactions[recv_tran_id], true, 100, 60, a => downloading))
 				{
 					cmd.ResetProgress();
 
