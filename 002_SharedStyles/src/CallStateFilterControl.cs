@@ -275,8 +275,8 @@ namespace SharedStyles
         {
             // Assumes the control sits inside a Popup. Outside one, the lookup result is null and
             // the assignment throws.
-            var parentPoup = this.ParentOfType<Popup>();
-            parentPoup.IsOpen = false;
+            var parentPopup = this.ParentOfType<Popup>();
+            parentPopup.IsOpen = false;
         }
         #endregion IFilteredControl
 

@@ -153,8 +153,8 @@ namespace SharedStyles
         /// <param name="e"></param>
         private void Close(object sender, RoutedEventArgs e)
         {
-            var parentPoup = this.ParentOfType<Popup>();
-            parentPoup.IsOpen = false;
+            var parentPopup = this.ParentOfType<Popup>();
+            parentPopup.IsOpen = false;
         }
         #endregion IFilteredControl
 

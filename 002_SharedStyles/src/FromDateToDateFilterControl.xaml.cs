@@ -30,7 +30,7 @@ namespace SharedStyles
         private CompositeFilterDescriptor compositeFilter;
         private FilterDescriptor fromFilter;
         private FilterDescriptor toFilter;
-        private Popup fromDateToDateFilterControl;
+        private Popup parentPopup;
         private bool systemKeyState;
 
         public FromDateToDateFilterControl()
@@ -113,7 +113,7 @@ namespace SharedStyles
                 this.column.DataControl.FilterDescriptors.PropertyChanged += new PropertyChangedEventHandler(FilterDescriptors_PropertyChanged);
                 // The hosting pop-up is looked up once here. If none is found, it stays null and
                 // SetPopupOpenState does nothing.
-                this.fromDateToDateFilterControl = this.ParentOfType<Popup>();
+                this.parentPopup = this.ParentOfType<Popup>();
             }
             systemKeyState = false;
         }
@@ -229,9 +229,9 @@ namespace SharedStyles
         
         private void SetPopupOpenState(bool isOpen)
         {
-            if (this.fromDateToDateFilterControl != null)
+            if (this.parentPopup != null)
             {
-                this.fromDateToDateFilterControl.IsOpen = isOpen;
+                this.parentPopup.IsOpen = isOpen;
             }
         }
 

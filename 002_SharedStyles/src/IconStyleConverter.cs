@@ -35,7 +35,7 @@ namespace SharedStyles {
       if (States == StatesType.Default) {
         return ThreeState(value);
       } else {
-        return Defaul( value );
+        return Default( value );
       }
     }
 
@@ -43,7 +43,7 @@ namespace SharedStyles {
     /// Incoming and outgoing missed calls share the MissedCall style. Unlisted values return null,
     /// which leaves no style.
     /// </summary>
-    private object Defaul(object value) {
+    private object Default(object value) {
 
       switch ((CallItemViewStateEnum)value) {
 
@@ -123,11 +123,11 @@ namespace SharedStyles {
       if (States == StatesType.Default) {
         return ThreeState(value);
       } else {
-        return Defaul(value);
+        return Default(value);
       }
     }
 
-    private object Defaul(object value) {
+    private object Default(object value) {
 
       switch ((CallItemViewStateEnum)value) {
 

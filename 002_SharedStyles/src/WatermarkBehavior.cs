@@ -208,18 +208,18 @@ namespace SharedStyles
             if (dpdSelected != null)
                 dpdSelected.AddValueChanged(element, this.valueChangedHandler);
 
-            DependencyPropertyDescriptor dpd =
+            DependencyPropertyDescriptor dpdVisible =
                             DependencyPropertyDescriptor.FromProperty(UIElement.IsVisibleProperty, typeof(UIElement));
-            if (dpd != null)
+            if (dpdVisible != null)
             {
-                dpd.AddValueChanged(element, this.valueChangedHandler);
+                dpdVisible.AddValueChanged(element, this.valueChangedHandler);
             }
 
             DependencyPropertyDescriptor dpdHasItems = DependencyPropertyDescriptor.FromProperty(RadGridView.HasItemsProperty, typeof(RadGridView));
             if (dpdHasItems != null)
                 dpdHasItems.AddValueChanged(element, this.valueChangedHandler);
 
-            this.watchedProperties = new[] { dpdFocus, dpdText, dpdTextComboBox, dpdKeyBoardFocusCombo, dpdSelected, dpd, dpdHasItems };
+            this.watchedProperties = new[] { dpdFocus, dpdText, dpdTextComboBox, dpdKeyBoardFocusCombo, dpdSelected, dpdVisible, dpdHasItems };
         }
 
         private void UpdateAdorner(FrameworkElement element)
