@@ -70,8 +70,7 @@ namespace SharedStyles
             {
                 CreateFilters();
                 if (filter != null)
-                    ((RadObservableCollection<IFilterDescriptor>)(this.column.DataControl.FilterDescriptors)).PropertyChanged
-                            += new PropertyChangedEventHandler(FilterDescriptors_PropertyChanged);
+                    this.column.DataControl.FilterDescriptors.PropertyChanged += FilterDescriptors_PropertyChanged;
             }
 
             if (filter != null)

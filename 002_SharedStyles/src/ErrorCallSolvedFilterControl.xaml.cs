@@ -111,8 +111,7 @@ namespace SharedStyles
                 // together.
                 compositeFilter.LogicalOperator = FilterCompositionLogicalOperator.Or;
 
-                ((RadObservableCollection<IFilterDescriptor>)(this.column.DataControl.FilterDescriptors)).PropertyChanged
-                            += new PropertyChangedEventHandler(FilterDescriptors_PropertyChanged);
+                this.column.DataControl.FilterDescriptors.PropertyChanged += FilterDescriptors_PropertyChanged;
             }
         }
 

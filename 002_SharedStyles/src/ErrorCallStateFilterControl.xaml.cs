@@ -77,8 +77,7 @@ namespace SharedStyles
                 // the ticked kinds.
                 compositeFilter.LogicalOperator = FilterCompositionLogicalOperator.Or;
 
-                ((RadObservableCollection<IFilterDescriptor>)(this.column.DataControl.FilterDescriptors)).PropertyChanged
-                            += new PropertyChangedEventHandler(FilterDescriptors_PropertyChanged);
+                this.column.DataControl.FilterDescriptors.PropertyChanged += FilterDescriptors_PropertyChanged;
             }
         }
 

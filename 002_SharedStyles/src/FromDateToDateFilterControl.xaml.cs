@@ -11,9 +11,7 @@ using System.Threading;
 using System.Globalization;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Controls;
-using pb = pclibCS;
 using Telerik.Windows.Data;
-using System.Collections.ObjectModel;
 
 namespace SharedStyles
 {
@@ -148,12 +146,11 @@ namespace SharedStyles
             // change and the grid re-filters without a second copy being added.
             if (!this.column.DataControl.FilterDescriptors.Contains(this.compositeFilter))
             {
-                Collection<IFilterDescriptor> collection = this.column.DataControl.FilterDescriptors;
                 try
                 {
                     // If the grid rejects the descriptor, the control clears itself and stays
                     // inactive rather than showing a filter that is not applied.
-                    collection.Add(this.compositeFilter);
+                    this.column.DataControl.FilterDescriptors.Add(this.compositeFilter);
                 }
                 catch (ArgumentException)
                 {
@@ -197,7 +194,7 @@ namespace SharedStyles
             else
             {
                 DateTime valD;
-                var res = DateTime.TryParse(value?.ToString(), out valD);
+                DateTime.TryParse(value?.ToString(), out valD);
                 fromDatePicker.SelectedValue = valD;
             }
             toDatePicker.SelectedValue = DateTime.Now;

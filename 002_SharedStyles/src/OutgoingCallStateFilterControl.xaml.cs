@@ -73,7 +73,7 @@ namespace SharedStyles {
         // Or keeps rows that match any ticked state. With both boxes ticked, missed and outgoing
         // rows both show.
         compositeFilter.LogicalOperator = FilterCompositionLogicalOperator.Or;
-        (this.column.DataControl.FilterDescriptors as RadObservableCollection<IFilterDescriptor>).PropertyChanged += FilterDescriptors_PropertyChanged;        
+        this.column.DataControl.FilterDescriptors.PropertyChanged += FilterDescriptors_PropertyChanged;
       }
     }
 
